@@ -1,0 +1,37 @@
+using System;
+using System.Linq;
+
+namespace DatabaseService
+{
+    using NLog;
+
+    public static class SaleExtension
+    {
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        /// <summary>
+        /// Returns the latest ProcessedDate among sales. With none, or if the query fails, it
+        /// returns DateTime.MinValue.
+        /// </summary>
+        public static DateTime GetLastSalePostedDate()
+        {
+            DateTime lastProcessedDate = DateTime.MinValue.ToUniversalTime();
+            try
+            {
+                using (var db = new EfDbContext())
+                {
+                    var sale = db.Sales.Where(b => b.ProcessedDate != null).OrderByDescending(b => b.ProcessedDate).FirstOrDefault();
+                    if (sale != null)
+                    {
+                        lastProcessedDate = (DateTime)sale.ProcessedDate;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "An unhandled exception has occurred");
+            }
+            return lastProcessedDate;
+        }
+    }
+}
