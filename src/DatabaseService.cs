@@ -3,6 +3,7 @@ namespace DatabaseService
     using System;
     using System.Data.Entity;
     using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.ModelConfiguration.Conventions;
     using System.IO;
     using System.Linq;
     using System.ComponentModel.DataAnnotations;
@@ -50,6 +51,9 @@ namespace DatabaseService
 
         protected override void OnModelCreating(DbModelBuilder mb)
         {
+            // The SQLite provider has no "json" store type: [Column] type names are not applied,
+            // and the schema declares those columns json itself.
+            mb.Conventions.Remove<ColumnAttributeConvention>();
             //Advertisements
             mb.Entity<Advertisement>().HasKey(x => x.Id).Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
             // The advertisement's string DataFileGuid is the foreign key to DataFile.Id, so the
@@ -161,8 +165,9 @@ namespace DatabaseService
                 context.Database.ExecuteSqlCommand(File.ReadAllText("Database/Migrations/initial.sql"));
             }
 
-            // Apply migration if found, for example "Database/Migrations/62.sql" 
-            foreach (string file in Directory.GetFiles("Database/Migrations/", "*.sql"))
+            // Apply migration if found, for example "Database/Migrations/62.sql", in the order of
+            // their number
+            foreach (string file in Directory.GetFiles("Database/Migrations/", "*.sql").OrderBy(f => { int n; Int32.TryParse(Path.GetFileName(f).Split('.').First(), out n); return n; }))
             {
                 // Scripts are picked by their leading number, so "62.sql" and "62.extra.sql" both
                 // parse as 62. Files without a numeric prefix, initial.sql among them, are
@@ -170,9 +175,8 @@ namespace DatabaseService
                 int num;
                 if (Int32.TryParse(Path.GetFileName(file).Split('.').First(), out num))
                 {
-                    // GetFiles gives no ordering, so the scripts run in directory order rather
-                    // than by number. A script is expected to raise user_version itself; if it
-                    // doesn't, it runs again on every start.
+                    // A script is expected to raise user_version itself; if it doesn't, it runs
+                    // again on every start.
                     if (num > version)
                     {
                         string sql = File.ReadAllText(file);

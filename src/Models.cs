@@ -24,9 +24,9 @@ namespace DatabaseService
         public virtual DataFile DataFile { get; set; }
         public string Format { get; set; }
         public DateTime StartDate { get; set; }
-        public TimeSpan StartTime { get; set; }
+        public DateTime StartTime { get; set; }
         public DateTime EndDate { get; set; }
-        public TimeSpan EndTime { get; set; }
+        public DateTime EndTime { get; set; }
         public int Sun { get; set; }
         public int Mon { get; set; }
         public int Tue { get; set; }
