@@ -321,9 +321,8 @@ namespace DatabaseService
         }
 
         /// <summary>
-        /// Serialises a sale for a message. The JSON field names differ from the property names,
-        /// and each field takes its value from the property it is assigned here. Throws if sale is
-        /// null.
+        /// Serialises a sale for a message. The JSON field names differ from the property names;
+        /// TotalItemQty is the total quantity of the sale's items. Throws if sale is null.
         /// </summary>
         public static string ToSaleDTO(this Sale sale)
         {
@@ -331,7 +330,7 @@ namespace DatabaseService
             {
                 TransDate = new DateTimeOffset(sale.TransactionDate),
                 TransID = sale.TransactionId,
-                TotalItemQty = sale.TieredPricing,
+                TotalItemQty = sale.SaleItems.Sum(i => i.Quantity),
                 PlannedRemoteService = (int)sale.PaymentTypeId,
                 TotalDue = sale.GrandTotal,
                 LineItems = sale.SaleItems,

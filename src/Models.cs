@@ -129,6 +129,7 @@ namespace DatabaseService
         public int Id { get; set; }
         public int SaleId { get; set; }
         [ForeignKey("SaleId")]
+        [JsonIgnore]
         public virtual Sale Sale { get; set; }
         public string ProductCode { get; set; }
         public string ProductName { get; set; }
