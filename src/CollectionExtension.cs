@@ -15,8 +15,8 @@ namespace DatabaseService
         /// </summary>
         public static DateTime GetLastCollection()
         {
-            // MinValue converted to UTC stays at the minimum, so it stands for "never collected".
-            DateTime lastCollectionDate = DateTime.MinValue.ToUniversalTime();
+            // MinValue marked as UTC stands for "never collected"; converting it would move it west of UTC.
+            DateTime lastCollectionDate = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
             try
             {
                 using (var db = new EfDbContext())

@@ -15,7 +15,7 @@ namespace DatabaseService
         /// </summary>
         public static DateTime GetLastSalePostedDate()
         {
-            DateTime lastProcessedDate = DateTime.MinValue.ToUniversalTime();
+            DateTime lastProcessedDate = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
             try
             {
                 using (var db = new EfDbContext())
