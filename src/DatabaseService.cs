@@ -260,7 +260,7 @@ namespace DatabaseService
                                         MessageTime = DateTime.Now,
                                         Recipient = recipient,
                                         Subject = subject,
-                                        Body = sale == null ? String.Empty : sale.ToSaleDTO()
+                                        Body = sale == null ? body : sale.ToSaleDTO()
                                     };
                                     db.Messages.Add(msg);
                                     db.SaveChanges();
@@ -293,7 +293,7 @@ namespace DatabaseService
                                         MessageTime = DateTime.Now,
                                         Recipient = recipient,
                                         Subject = subject,
-                                        Body = sale == null ? String.Empty : sale.ToSaleDTO()
+                                        Body = sale == null ? body : sale.ToSaleDTO()
                                     };
                                     db.Messages.Add(msg);
                                     db.SaveChanges();

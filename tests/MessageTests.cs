@@ -28,11 +28,12 @@ namespace DatabaseService.Tests
             Assert.True(MessageExtension.CreateNew(MessageTypes.EQUIPMENTALERT, null, "Jam", "Motor 3", sale, "file-9"));
             Assert.True(MessageExtension.CreateNew(MessageTypes.RECEIPTEMAIL, "a@b.com", "Receipt", sale: sale));
             Assert.True(MessageExtension.CreateNew(MessageTypes.RECEIPTSMS, "555-123-4567", "Receipt"));
+            Assert.True(MessageExtension.CreateNew(MessageTypes.EMAIL, "a@b.com", "Report", "Cash low"));
 
             using (var db = new EfDbContext())
             {
                 var messages = db.Messages.OrderBy(m => m.Id).ToList();
-                Assert.Equal(3, messages.Count);
+                Assert.Equal(4, messages.Count);
                 var alert = messages[0];
                 Assert.Equal((int)MessageTypes.EQUIPMENTALERT, alert.MessageType);
                 Assert.Null(alert.Recipient);
@@ -45,6 +46,7 @@ namespace DatabaseService.Tests
                 var sms = messages[2];
                 Assert.Equal((int)MessageTypes.RECEIPTSMS, sms.MessageType);
                 Assert.Equal(("555-123-4567", ""), (sms.Recipient, sms.Body));
+                Assert.Equal(("Report", "Cash low"), (messages[3].Subject, messages[3].Body));
                 Assert.All(messages, m => Assert.Null(m.ProcessedDate));
             }
         }
