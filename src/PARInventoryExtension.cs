@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace DatabaseService
 {
@@ -54,9 +55,9 @@ namespace DatabaseService
                                 {
                                     if (item.ScannedBarcode != null)
                                     {
-                                        // The slot is matched by substring on the barcode, so slot
-                                        // 1 also matches barcodes that contain "12".
-                                        if (item.ScannedBarcode.Contains(pogItem.SlotNum.ToString()))
+                                        // The slot number must stand in the barcode as a whole
+                                        // number, so slot 1 does not match "12".
+                                        if (Regex.IsMatch(item.ScannedBarcode, "(?<![0-9])0*" + pogItem.SlotNum + "(?![0-9])"))
                                         {
                                             parInventoryStatus.ToFillValue += item.Quantity;
                                         }

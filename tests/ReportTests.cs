@@ -50,6 +50,8 @@ namespace DatabaseService.Tests
                 db.Products.Add(new Product { Code = "P7", Name = "Seven", LastUpdate = Day });
                 db.Sales.Add(new Sale { TransactionDate = filled.AddHours(-1), SaleItems = { new SaleItem { ScannedBarcode = "0007", Quantity = 10 } } });
                 db.Sales.Add(new Sale { TransactionDate = filled.AddHours(1), SaleItems = { new SaleItem { ScannedBarcode = "0007", Quantity = 2 }, new SaleItem { ScannedBarcode = "0008", Quantity = 9 }, new SaleItem { Quantity = 1 } } });
+                // Slot 17 is not slot 7.
+                db.Sales.Add(new Sale { TransactionDate = filled.AddHours(1), SaleItems = { new SaleItem { ScannedBarcode = "17", Quantity = 9 } } });
                 db.Sales.Add(new Sale { TransactionDate = filled.AddHours(2), SaleItems = { new SaleItem { ScannedBarcode = "7", Quantity = 2 } } });
                 db.SaveChanges();
             }
