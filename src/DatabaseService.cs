@@ -89,8 +89,7 @@ namespace DatabaseService
             mb.Entity<Product>().HasKey(x => x.Id).Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
             //Product Image
             mb.Entity<ProductImage>().HasKey(x => x.Id).Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
-            // An image needs its data file. The purge on startup can delete data files that images
-            // still point to.
+            // An image needs its data file.
             mb.Entity<ProductImage>().HasRequired(x => x.DataFile).WithMany().HasForeignKey(f => f.DataFileId);
             //Reload
             mb.Entity<Reload>().HasKey(x => x.Id).Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
@@ -109,9 +108,9 @@ namespace DatabaseService
         }
 
         /// <summary>
-        /// Removes every advertisement, data file and product in one SQL batch, then vacuums to
-        /// give the file space back. Failures are logged and swallowed, so a caller cannot tell
-        /// whether the content was cleared.
+        /// Removes every advertisement, product image, data file and product in one SQL batch,
+        /// then vacuums to give the file space back. Failures are logged and swallowed, so a caller
+        /// cannot tell whether the content was cleared.
         /// </summary>
         public void ClearContent()
         {
@@ -120,10 +119,10 @@ namespace DatabaseService
              */
             try
             {
-                // Advertisements are deleted before DataFiles because each advertisement requires
-                // its data file. ProductImages, which also point at DataFiles, are not deleted
-                // here.
+                // Advertisements and ProductImages are deleted before DataFiles because each
+                // requires its data file.
                 string sql = "DELETE FROM Advertisements; " +
+                    "DELETE FROM ProductImages; " +
                     "DELETE FROM DataFiles; " +
                     "DELETE FROM Products; " +
                     "VACUUM;";
@@ -185,9 +184,10 @@ namespace DatabaseService
                 }
             }
 
-            // Cached files that have not been accessed for a month are purged on every start,
-            // after migrations.
-            context.Database.ExecuteSqlCommand("DELETE FROM DataFiles WHERE LastAccessed < datetime('now','-1 month')");
+            // Cached files that have not been accessed for a month, and that no product image or
+            // advertisement needs, are purged on every start, after migrations.
+            context.Database.ExecuteSqlCommand("DELETE FROM DataFiles WHERE LastAccessed < datetime('now','-1 month') " +
+                "AND Id NOT IN (SELECT DataFileId FROM ProductImages) AND Id NOT IN (SELECT DataFileGuid FROM Advertisements)");
         }
     }
 

@@ -22,6 +22,11 @@ namespace DatabaseService.Tests
                     db.Database.Initialize(force: true);
                     db.DataFiles.Add(new DataFile { Id = "stale", LastAccessed = DateTime.Now.AddMonths(-2), Created = DateTime.Now.AddMonths(-3) });
                     db.DataFiles.Add(new DataFile { Id = "recent", LastAccessed = DateTime.Now.AddDays(-20), Created = DateTime.Now.AddMonths(-3) });
+                    // Stale files that an image or an advertisement still needs are kept.
+                    var imageFile = db.DataFiles.Add(new DataFile { Id = "stale-image", LastAccessed = DateTime.Now.AddMonths(-2), Created = DateTime.Now.AddMonths(-3) });
+                    var adFile = db.DataFiles.Add(new DataFile { Id = "stale-ad", LastAccessed = DateTime.Now.AddMonths(-2), Created = DateTime.Now.AddMonths(-3) });
+                    db.ProductImages.Add(new ProductImage { DataFile = imageFile, LastUpdate = DateTime.Now });
+                    db.Advertisements.Add(new Advertisement { Id = 1, DataFile = adFile, StartDate = DateTime.Now, StartTime = DateTime.Now, EndDate = DateTime.Now, EndTime = DateTime.Now });
                     db.SaveChanges();
                 }
                 using (var db = new EfDbContext())
@@ -34,7 +39,7 @@ namespace DatabaseService.Tests
                     }
                     Assert.Equal(10, db.Database.SqlQuery<int>("PRAGMA user_version").Single());
                     Assert.Equal(new[] { 2, 10 }, db.Database.SqlQuery<int>("SELECT Num FROM Steps ORDER BY rowid").ToArray());
-                    Assert.Equal(new[] { "recent" }, db.DataFiles.Select(f => f.Id).ToArray());
+                    Assert.Equal(new[] { "recent", "stale-ad", "stale-image" }, db.DataFiles.OrderBy(f => f.Id).Select(f => f.Id).ToArray());
                 }
             }
             finally

@@ -70,7 +70,7 @@ namespace DatabaseService.Tests
         }
 
         [Fact]
-        public void ClearContentRemovesAdvertisementsDataFilesAndProductsOnly()
+        public void ClearContentRemovesAdvertisementsDataFilesProductsAndTheirImagesOnly()
         {
             TestDatabase.Clear();
             using (var db = new EfDbContext())
@@ -88,7 +88,7 @@ namespace DatabaseService.Tests
                 Assert.Empty(db.Advertisements);
                 Assert.Empty(db.DataFiles);
                 Assert.Empty(db.Products);
-                Assert.Equal(1, db.ProductImages.Count());
+                Assert.Empty(db.ProductImages);
                 Assert.Equal(1, db.Settings.Count());
             }
         }
