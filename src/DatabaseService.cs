@@ -331,7 +331,7 @@ namespace DatabaseService
                 TransDate = new DateTimeOffset(sale.TransactionDate),
                 TransID = sale.TransactionId,
                 TotalItemQty = sale.SaleItems.Sum(i => i.Quantity),
-                PlannedRemoteService = (int)sale.PaymentTypeId,
+                PlannedRemoteService = sale.PaymentTypeId,
                 TotalDue = sale.GrandTotal,
                 LineItems = sale.SaleItems,
             });
