@@ -20,7 +20,7 @@ namespace DatabaseService
             {
                 using (var db = new EfDbContext())
                 {
-                    var sale = db.Sales.Where(b => b.ProcessedDate != null).OrderByDescending(b => b.ProcessedDate).FirstOrDefault();
+                    var sale = db.Sales.Where(s => s.ProcessedDate != null).OrderByDescending(s => s.ProcessedDate).FirstOrDefault();
                     if (sale != null)
                     {
                         lastProcessedDate = (DateTime)sale.ProcessedDate;
